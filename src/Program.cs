@@ -11,7 +11,7 @@ namespace WebInstaller
 {
     static class Program
     {
-        private static string w4 = "https://w4.downloads.example/public/Launcher/";
+        private static string w4 = Environment.GetEnvironmentVariable("W4") ?? "https://w4.downloads.example/public/Launcher/";
         private static string version = "";
         private static string appName = "PointKit Scan";
         private static string downloadPath = w4 + appName.Replace(" ", "") + @"/PointKit_Scan_Installer_";
