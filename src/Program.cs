@@ -99,9 +99,14 @@ namespace WebInstaller
 
         private static void RunInstaller(object sender, AsyncCompletedEventArgs e)
         {
-            mainForm.Close();
-            Process installer = Process.Start(appExe);
-            installer.WaitForExit();
+            if (e.Error != null)
+                MessageBox.Show("Please check your internet connection", "Failed to connect to server", MessageBoxButtons.OK);
+            else
+            {
+                mainForm.Close();
+                Process installer = Process.Start(appExe);
+                installer.WaitForExit();
+            }
             if (File.Exists(appExe))
                 File.Delete(appExe);
             Application.Exit();
